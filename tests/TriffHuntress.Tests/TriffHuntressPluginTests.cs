@@ -25,7 +25,9 @@ public class TriffHuntressPluginTests
 
         for (var load = 0; load < 2; load++)
         {
+            english.SetStringByToken("LEFT_FROM_LAST_LOAD", "stale");
             english.LoadStrings();
+            Assert.Equal("LEFT_FROM_LAST_LOAD", english.GetString("LEFT_FROM_LAST_LOAD"));
             Assert.Equal("Triff", english.GetString("VELTETRA_SKIN_TRIFFHUNTRESSSKINBASE_NAME"));
             Assert.Equal("Vye", english.GetString("VELTETRA_SKIN_TRIFFHUNTRESSSKINALT_NAME"));
         }
