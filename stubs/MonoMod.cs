@@ -50,13 +50,13 @@ namespace MonoMod.RuntimeDetour
 
         private static bool Prefix(object __instance, MethodBase __originalMethod)
         {
-            var chain = chains[__originalMethod].ToArray();
-            if (runOriginal || chain.Length == 0)
+            var chain = chains[__originalMethod];
+            if (runOriginal || chain.Count == 0)
             {
                 runOriginal = false;
                 return true;
             }
-            Call(chain, chain.Length - 1, __instance);
+            Call(chain.ToArray(), chain.Count - 1, __instance);
             return false;
         }
 
