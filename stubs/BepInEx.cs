@@ -41,10 +41,3 @@ namespace BepInEx.Logging
         private void Log(string level, object data) => Console.WriteLine($"[{level,-7}:{SourceName}] {data}");
     }
 }
-
-namespace BepInEx.Configuration
-{
-    public class ConfigFile
-    {
-    }
-}

@@ -1,15 +1,8 @@
-// Stand-in for MonoMod.RuntimeDetour and MonoMod.Cil: a Hook that hands its detour to Harmony.
+// Stand-in for MonoMod.RuntimeDetour: a Hook that hands its detour to Harmony.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
-
-namespace MonoMod.Cil
-{
-    public class ILContext
-    {
-    }
-}
 
 namespace MonoMod.RuntimeDetour
 {

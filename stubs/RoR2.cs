@@ -177,10 +177,3 @@ namespace RoR2
         public string GetString(string token) => strings.TryGetValue(token, out var value) ? value : token;
     }
 }
-
-namespace RoR2.Achievements
-{
-    public class BaseAchievement
-    {
-    }
-}

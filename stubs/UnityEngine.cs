@@ -155,10 +155,3 @@ namespace UnityEngine.Rendering
         On
     }
 }
-
-namespace UnityEngine.SceneManagement
-{
-    public class SceneManager
-    {
-    }
-}

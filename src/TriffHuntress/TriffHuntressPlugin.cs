@@ -2,24 +2,9 @@ using BepInEx;
 using RoR2;
 using UnityEngine;
 using System.Collections.Generic;
-using System.Linq;
-using R2API.Utils;
 using System.Reflection;
 using MonoMod.RuntimeDetour;
-using static RoR2.BodyCatalog;
 using System;
-using System.Runtime.CompilerServices;
-using System.Reflection.Emit;
-using IL = MonoMod.Cil.ILContext;
-using System.Security;
-using System.Security.Permissions;
-using BepInEx.Configuration;
-using UnityEngine.SceneManagement;
-using R2API;
-using MonoMod.Cil;
-using static TriffHuntress.TriffHuntressPlugin;
-using EnigmaticThunder.Util;
-using RoR2.Achievements;
 
 namespace TriffHuntress
 {
