@@ -156,14 +156,10 @@ namespace RoR2
         private static readonly Dictionary<string, Language> languages = new Dictionary<string, Language>();
         private readonly Dictionary<string, string> strings = new Dictionary<string, string>();
 
-        private Language(string name) => this.name = name;
-
-        public string name { get; }
-
         public static Language GetOrCreateLanguage(string name)
         {
             if (!languages.TryGetValue(name, out var language))
-                languages[name] = language = new Language(name);
+                languages[name] = language = new Language();
             return language;
         }
 

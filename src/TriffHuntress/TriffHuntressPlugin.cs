@@ -77,8 +77,6 @@ namespace TriffHuntress
             // strings.
             orig.Invoke(self);
 
-            string language = self.name.ToLower();
-
             // Set the names of the two skins
             self.SetStringByToken("VELTETRA_SKIN_TRIFFHUNTRESSSKINBASE_NAME", "Triff");
             self.SetStringByToken("VELTETRA_SKIN_TRIFFHUNTRESSSKINALT_NAME", "Vye");
