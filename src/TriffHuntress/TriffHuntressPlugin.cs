@@ -94,8 +94,8 @@ namespace TriffHuntress
         {
             // SkinDef.Awake is replaced while the SkinDefs are built, because CreateInstance runs
             // Awake immediately, before icon, renderers and meshes are assigned.
-            var _ = new Hook(typeof(SkinDef).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic), new Action<Action<SkinDef>, SkinDef>(Nothing));
-            _.Apply();
+            var skinDefAwakeHook = new Hook(typeof(SkinDef).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic), new Action<Action<SkinDef>, SkinDef>(Nothing));
+            skinDefAwakeHook.Apply();
 
                 AddHuntressBodyTriffHuntressSkinBaseSkin();
                 AddHuntressBodyTriffHuntressSkinAltSkin();
@@ -103,7 +103,7 @@ namespace TriffHuntress
             // The hook is undone only after both skins are added; each adder catches its own
             // exceptions, so a failing skin cannot skip this Undo and leave SkinDef.Awake disabled
             // for the rest of the game.
-            _.Undo();
+            skinDefAwakeHook.Undo();
         }
 
         // Adds the skin to the HuntressBody
